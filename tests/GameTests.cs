@@ -92,4 +92,88 @@ public class GameTests : IDisposable
         Run("wait 0.2");
         Assert.Null(GameObject.Find("TaskText"));
     }
+
+    [Fact]
+    public void AxesPushTheCraftAlongXAndZAndTheShellFacesTheMove()
+    {
+        Run("click", "move 1 0", "wait 1");
+        Assert.Equal(5.0f, State.currPlayerSpeed, 3);
+        Assert.True(Player.position.x > 0.0f);
+        Assert.Equal(0.0f, Player.position.z);
+        Assert.Equal(90.0f, State.playerShell.rotation.eulerAngles.y, 1);
+        Run("move 0 -1", "wait 0.5");
+        Assert.True(Player.position.z < 0.0f);
+        Assert.Equal(180.0f, State.playerShell.rotation.eulerAngles.y, 1);
+        Run("move 0 0", "wait 0.5");
+        Assert.True(State.currPlayerSpeed < 5.0f);
+    }
+
+    [Fact]
+    public void InputInsideTheDeadZoneDoesNotPush()
+    {
+        Run("click", "move 0.1 -0.1", "wait 1");
+        Assert.Equal(0.0f, State.currPlayerSpeed);
+        Assert.Equal(0.0f, Player.position.x);
+    }
+
+    [Fact]
+    public void InTheUpdraftTheCraftClimbsAndTheFanSpeedsUpAndOutOfItTheySlow()
+    {
+        FlyIntoUpdraft();
+        // The second pass through the updraft, once the fan has reached 180 outside it.
+        Run("wait 19.75");
+        Assert.True(State.playerInUpdraft);
+        Assert.True(State.playerRigidBody.velocity.y > 0.0f);
+        Assert.True(State.playerRotateYAxisComponent.yRatePerSec > 180.0f);
+        Run("wait 1.5");
+        Assert.False(State.playerInUpdraft);
+        float climb = State.playerRigidBody.velocity.y;
+        float rate = State.playerRotateYAxisComponent.yRatePerSec;
+        Run("wait 1");
+        Assert.True(State.playerRigidBody.velocity.y < climb);
+        Assert.True(State.playerRotateYAxisComponent.yRatePerSec < rate);
+    }
+
+    [Fact]
+    public void HeightBarBugFollowsTheHeightWithinTheBar()
+    {
+        FlyIntoUpdraft();
+        float expected = 200.0f - (1.0f - Player.position.y / 25.0f) * 115.0f;
+        Assert.InRange(State.healthBarBug.position.y, expected - 0.2f, expected + 0.2f);
+        Run("wait 4.5");
+        Assert.True(Player.position.y > 25.0f);
+        Assert.Equal(200.0f, State.healthBarBug.position.y);
+    }
+
+    [Fact]
+    public void SinkingOntoTheTerrainEndsTheRoundAndTheTitleReturns()
+    {
+        Run("click", "wait 5");
+        Assert.Equal(0.0f, GameObject.Find("LargeExplosion(Clone)").transform.position.y);
+        Assert.NotNull(GameObject.Find("GameOverText"));
+        Run("wait 4.5");
+        Assert.Equal("0:00:04", TextOf("TimeText"));
+        Run("wait 0.5");
+        Assert.Equal("Hiscore Time Attack: 0:00:04", TextOf("HiscoreText"));
+    }
+
+    [Fact]
+    public void FlyingIntoTheJetEndsTheRound()
+    {
+        Run("click", "move -1 0", "wait 4");
+        Assert.NotNull(GameObject.Find("GameOverText"));
+        Assert.Equal(-0.7f, GameObject.Find("LargeExplosion(Clone)").transform.position.x, 3);
+    }
+
+    [Fact]
+    public void HiscoreIsKeptAcrossRunsAndAShorterRoundLeavesIt()
+    {
+        Run("click", "wait 10");
+        float hiscore = PlayerPrefs.GetFloat("hiscoreIngameTime");
+        Program.Start(this.prefsPath);
+        Assert.Equal("Hiscore Time Attack: 0:00:04", TextOf("HiscoreText"));
+        Run("click", "move -1 0", "wait 8");
+        Assert.NotNull(GameObject.Find("HiscoreText"));
+        Assert.Equal(hiscore, PlayerPrefs.GetFloat("hiscoreIngameTime"));
+    }
 }
