@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -43,11 +42,6 @@ public class GameTests : IDisposable
     static string TextOf(string name)
     {
         return GameObject.Find(name).GetComponent<Text>().text;
-    }
-
-    static int Count(string name)
-    {
-        return Host.scene.Count(go => go.name == name);
     }
 
     /// <summary>
@@ -175,5 +169,77 @@ public class GameTests : IDisposable
         Run("click", "move -1 0", "wait 8");
         Assert.NotNull(GameObject.Find("HiscoreText"));
         Assert.Equal(hiscore, PlayerPrefs.GetFloat("hiscoreIngameTime"));
+    }
+
+    [Fact]
+    public void EnemiesSpawnEveryFiveSecondsEachWithANewIdAndFaster()
+    {
+        FlyIntoUpdraft();
+        Run("wait 3.1", "wait 5");
+        Assert.Equal(2, State.listOfSpawnedEnemies.Count);
+        GameObject second = (GameObject)State.listOfSpawnedEnemies[1];
+        Assert.Equal(1, second.GetComponent<HandleEnemy>().enemyID);
+        Assert.InRange(Math.Abs(second.transform.position.x), 19.8f, 20.0f);
+        Assert.Equal(10.0f, second.GetComponent<NavMeshAgent>().destination.z);
+        Assert.Equal(1.6f, second.GetComponent<NavMeshAgent>().speed, 3);
+    }
+
+    [Fact]
+    public void NoEnemySpawnsWhileSixteenAreAlive()
+    {
+        FlyIntoUpdraft();
+        State.enemyMovementSpeed = 0.0f;
+        State.enemyMovementSpeedIncrement = 0.0f;
+        Run("wait 80");
+        Assert.Equal(16, State.listOfSpawnedEnemies.Count);
+        Run("wait 10");
+        Assert.Equal(16, State.listOfSpawnedEnemies.Count);
+    }
+
+    [Fact]
+    public void EnemiesTurnForTheCrystalsAtTheirNavPointAndOneArrivingEndsTheRound()
+    {
+        FlyIntoUpdraft();
+        Run("wait 13");
+        GameObject first = (GameObject)State.listOfSpawnedEnemies[0];
+        Assert.False(first.GetComponent<HandleEnemy>().movingToNavPoint);
+        Assert.Equal(GameObject.Find("CrystalsBunch").transform.position, first.GetComponent<NavMeshAgent>().destination);
+        Run("wait 11");
+        Assert.NotNull(GameObject.Find("GameOverText"));
+        Vector3 stopped = first.transform.position;
+        Run("wait 1");
+        Assert.Equal(stopped, first.transform.position);
+        Run("wait 4");
+        Assert.NotNull(GameObject.Find("HiscoreText"));
+    }
+
+    [Fact]
+    public void FiringOverAnEnemyDestroysItWithTheLargeExplosion()
+    {
+        FlyIntoUpdraft();
+        Run("wait 3.1", "fire 19.9 19.9");
+        Assert.Empty(State.listOfSpawnedEnemies);
+        Assert.Null(GameObject.Find("Enemy(Clone)"));
+        Assert.NotNull(GameObject.Find("LargeExplosion(Clone)"));
+    }
+
+    [Fact]
+    public void AShotThatMissesLeavesTheSmallExplosionAndAShotWithinASecondDoesNothing()
+    {
+        FlyIntoUpdraft();
+        Run("wait 3.1", "fire 0 -10", "fire 19.9 19.9");
+        Assert.Equal(0.0f, GameObject.Find("Explosion(Clone)").transform.position.y);
+        Assert.Single(State.listOfSpawnedEnemies);
+        Assert.Null(GameObject.Find("LargeExplosion(Clone)"));
+    }
+
+    [Fact]
+    public void ExplosionsRemoveThemselvesAfterTheirLifetime()
+    {
+        FlyIntoUpdraft();
+        Run("fire 0 -10", "wait 4.9");
+        Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+        Run("wait 0.2");
+        Assert.Null(GameObject.Find("Explosion(Clone)"));
     }
 }
