@@ -77,11 +77,11 @@ namespace UnityEngine
 
         internal static List<T> Active<T>() => scene.Where(go => go.activeSelf).SelectMany(go => go.components.OfType<T>()).ToList();
 
-        internal static void Send(GameObject go, string message, object argument)
+        internal static void Send(GameObject go, string message, params object[] arguments)
         {
             foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToList())
             {
-                behaviour.Send(message, argument);
+                behaviour.Send(message, arguments);
             }
         }
 
@@ -90,10 +90,7 @@ namespace UnityEngine
             scene.Remove(go);
             coroutines.RemoveAll(c => c.owner.gameObject == go);
             touching.RemoveWhere(pair => pair.Item1.gameObject == go || pair.Item2.gameObject == go);
-            foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>())
-            {
-                behaviour.Send("OnDestroy");
-            }
+            Send(go, "OnDestroy");
         }
     }
 }
