@@ -137,7 +137,7 @@ public static class Program
         state.explosionParticlSystem.AddComponent<HandleAge>();
         state.largeExplosionParticlSystem = Host.Prefab("LargeExplosion");
         state.largeExplosionParticlSystem.AddComponent<HandleAge>();
-        state.fireSfx = state.explosionSfx = state.gameOverSfx = state.moveSfx = state.toCrystalsSfx = new AudioClip();
+        state.fireSfx = state.explosionSfx = state.gameOverSfx = state.moveSfx = state.toCrystalsSfx = state.updraftSfx = new AudioClip();
     }
 
     static GameObject Make(string name, float x, float y, float z, string tag = "Untagged")

@@ -170,7 +170,7 @@ public class GameState : MonoBehaviour
         {
             requestedYawRatePerSec = upDraftYawRate;
             AddRequestedPlayerVerticalSpeed(playerUpdraftSpeedPerSec);
-            gameObject.GetComponent<AudioSource>().PlayOneShot(this.gameOverSfx, 0.1f);
+            gameObject.GetComponent<AudioSource>().PlayOneShot(this.updraftSfx, 0.1f);
         }
         else
         {
