@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public class Rigidbody : Component
     {
-        public float mass = 1.0f;
         public Vector3 velocity { get; set; }
         internal Vector3 force;
 
@@ -123,7 +122,7 @@ namespace UnityEngine
             List<Collider> colliders = Host.Active<Collider>();
             foreach (Rigidbody body in Host.Active<Rigidbody>())
             {
-                body.velocity += body.force * (dt / body.mass);
+                body.velocity += body.force * dt;
                 body.force = new Vector3();
                 body.transform.position += body.velocity * dt;
                 Collider own = body.gameObject.GetComponent<Collider>();
