@@ -370,9 +370,9 @@ public class GameState : MonoBehaviour
 
         // Horizontal input drives world X and vertical input drives world Z, so steering ignores
         // the camera and the craft's own facing.
-        Vector3 forward = Vector3.right * (h * currPlayerSpeed);
-        Vector3 right = Vector3.forward * (v * currPlayerSpeed);
-        Vector3 newVelocity = forward + right;
+        Vector3 xVelocity = Vector3.right * (h * currPlayerSpeed);
+        Vector3 zVelocity = Vector3.forward * (v * currPlayerSpeed);
+        Vector3 newVelocity = xVelocity + zVelocity;
         // Forces are scaled by deltaTime, so a longer frame pushes harder.
         playerRigidBody.AddForce(newVelocity * Time.deltaTime);
         playerRigidBody.AddForce(Vector3.up * (this.currentVerticalPlayerSpeed * Time.deltaTime));
