@@ -25,7 +25,7 @@ public class GameState : MonoBehaviour
     /// <summary>
     /// 1040 degrees per second; HandlePlayerFanRotation clamps the requested fan rate to this.
     /// </summary>
-    private float maxYawRatePerSec = 13.0f * 80.0f;
+    private float maxYawRatePerSec = 1040.0f;
     public float playerShellRotateRate = 1.0f;
     public float moveDeadZone = 0.2f;
     private bool prevHorzMove;
